@@ -6,7 +6,6 @@ using System.IO;
 
 using Common.Log;
 using Spcm;
-using VELNONIA.Settings;
 namespace VELNONIA.OzDCU
 {
     public class ADCardM4i4411X8 : DCUItem
@@ -66,7 +65,7 @@ namespace VELNONIA.OzDCU
         public int Init()
         {
             SPCADCardSettings settings = null;
-            string settingFilename = string.Format("{0}\\{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "SPCMM4i4411X8.settings");
+            string settingFilename = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "SPCMM4i4411X8.settings");
             if (File.Exists(settingFilename))
             {
                 settings = Serializer.FromXMLFile<SPCADCardSettings>(settingFilename);
@@ -104,7 +103,7 @@ namespace VELNONIA.OzDCU
             _hDevice = Spcm.Drv.spcm_hOpen("/dev/spcm0");
 
             if (_hDevice == IntPtr.Zero)
-                return ErrorCode.InitADCardFailed;
+                return OzDCU.ErrorCode.InitADCardFailed;
             #endregion
 
             #region Malloc data buffer
@@ -129,7 +128,7 @@ namespace VELNONIA.OzDCU
             #region set mode, Setting AVG
             
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_CARDMODE, SPC_CARDMODES.SPC_REC_AVERAGE);
-            if (dwErrorCode != 0){ return ErrorCode.SetSampleRateFailed; }
+            if (dwErrorCode != 0){ return OzDCU.ErrorCode.SetSampleRateFailed; }
 
             #endregion
 
@@ -145,37 +144,37 @@ namespace VELNONIA.OzDCU
             _realResolution = LightSpeed / _realSampleRatge / 2;
 
             if (dwErrorCode != 0)
-                return ErrorCode.SetSampleRateFailed;
+                return OzDCU.ErrorCode.SetSampleRateFailed;
             #endregion
 
             #region Setup Tigger
             dwErrorCode = SetupTigger();
-            if (dwErrorCode != 0) return ErrorCode.InitADCardSetupTriggerFailed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.InitADCardSetupTriggerFailed;
             #endregion
 
             #region Setup Channel 0
             dwErrorCode = InitCH0();
-            if (dwErrorCode != 0) return ErrorCode.InitCH0Failed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.InitCH0Failed;
             #endregion
 
             #region Setup Channel 1
             dwErrorCode = InitCH1();
-            if (dwErrorCode != 0) return ErrorCode.InitCH1Failed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.InitCH1Failed;
             #endregion
 
             #region Setup Channel 2
             dwErrorCode = InitCH2();
-            if (dwErrorCode != 0) return ErrorCode.InitCH2Failed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.InitCH2Failed;
             #endregion
 
             #region Setup Channel 3
             dwErrorCode = InitCH3();
-            if (dwErrorCode != 0) return ErrorCode.InitCH3Failed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.InitCH3Failed;
             #endregion
 
             #region Setup Memory Size
             dwErrorCode = SetupMemAVG();
-            if (dwErrorCode != 0) return ErrorCode.SetupMemoryAverageModeFailed;
+            if (dwErrorCode != 0) return OzDCU.ErrorCode.SetupMemoryAverageModeFailed;
             #endregion
 
             return 0;
@@ -187,7 +186,7 @@ namespace VELNONIA.OzDCU
             int code = 0;
             uint dwError = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMDS.M2CMD_CARD_START | (int)SPC_M2CMDS.M2CMD_CARD_ENABLETRIGGER);
             if (dwError != 0)
-                return ErrorCode.StartAquistionFailed;
+                return OzDCU.ErrorCode.StartAquistionFailed;
             int dwStatus = 0;
             int triggerCount = 0;
             do
@@ -196,7 +195,7 @@ namespace VELNONIA.OzDCU
                 {
                     Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, SPC_M2CMDS.M2CMD_CARD_STOP);
                     LogUtility.Debug("MultiCapture Stop card, received a stop signal...");
-                    return ErrorCode.CaptureSignalFailed;
+                    return OzDCU.ErrorCode.CaptureSignalFailed;
                 }
 
                 #region Get Trigger Count
@@ -205,7 +204,7 @@ namespace VELNONIA.OzDCU
                 if (dwError != 0)
                 {
                     Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, SPC_M2CMDS.M2CMD_CARD_STOP);
-                    return ErrorCode.GetAverageCountFailedInCaptureSignal;
+                    return OzDCU.ErrorCode.GetAverageCountFailedInCaptureSignal;
                 }
                 AcqProgress = (int)((float)triggerCount / (float)AccCount * 100);
                 #endregion
@@ -217,7 +216,7 @@ namespace VELNONIA.OzDCU
                 {
                         LogUtility.Debug(string.Format("MultiCapture Stop card,  Check Card Statu Failed, occur an error ... Card Status is {0}, dwErrorCode is {1}", dwStatus, dwError.ToString()));
                         Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, SPC_M2CMDS.M2CMD_CARD_STOP);
-                        return ErrorCode.GetCardStatuFailedInCpatureSingal;
+                        return OzDCU.ErrorCode.GetCardStatuFailedInCpatureSingal;
                 }
                 #endregion
                 Thread.Sleep(500);
@@ -286,7 +285,7 @@ namespace VELNONIA.OzDCU
             _hDevice = Spcm.Drv.spcm_hOpen("/dev/spcm0");
 
             if (_hDevice == IntPtr.Zero)
-                return ErrorCode.InitADCardFailed;
+                return OzDCU.ErrorCode.InitADCardFailed;
             #endregion
 
             #region Malloc data buffer

@@ -308,7 +308,7 @@ namespace VELNONIA.OzDCU
         {
             SerialPortConfiguration cfg = null;
 
-            string sFile = string.Format("{0}\\{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "WS5.settings");
+            string sFile = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "WS5.settings");
             if (System.IO.File.Exists(sFile))
                 cfg = Serializer.FromXMLFile<SerialPortConfiguration>(sFile);
             else

@@ -225,7 +225,7 @@ namespace VELNONIA.OzDCU
         {
             ComsuptionMonitorSetting comsettings = null;
             string appdir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-            string filename = string.Format("{0}\\{1}", appdir, SettingFileName);
+            string filename = Path.Combine(appdir, SettingFileName);
 
             if (File.Exists(filename))
                 comsettings = Serializer.FromXMLFile<ComsuptionMonitorSetting>(filename);

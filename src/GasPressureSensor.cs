@@ -162,7 +162,7 @@ namespace VELNONIA.OzDCU
 
         private void LoadSettings()
         {
-            string filename = string.Format("{0}\\{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "GasPressureSensor.settings");
+            string filename = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "GasPressureSensor.settings");
 
             if (File.Exists(filename))
                 Setting = Serializer.FromXMLFile<ModBusBasicSetting>(filename);

@@ -185,7 +185,7 @@ namespace VELNONIA.OzDCU
         #region Communication functions
         protected void LoadSettings()
         {
-            string fileName = string.Format("{0}\\{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, SettingFileName);
+            string fileName = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, SettingFileName);
             if (File.Exists(fileName))
                 this.Setting = Serializer.FromXMLFile<DisplayPanelSetting>(fileName);
             else

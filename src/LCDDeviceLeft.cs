@@ -184,7 +184,8 @@ namespace VELNONIA.OzDCU
                 Height = 16,
                 Width = 80,
                 Font = LCDASCIIFonts.ByName("@DotumChe"),
-                TextHorizontalAligment = Alignment.Right
+                TextHorizontalAligment = Alignment.Right,
+                Text = GetLocalIP()
             };
 
             BuildSwitchs(0, 48);

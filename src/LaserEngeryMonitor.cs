@@ -18,7 +18,7 @@ namespace VELNONIA.OzDCU
         public LaserEngeryMonitor()
         { }
 
-        byte[] _buf = new byte[4];
+        byte[] _buf = new byte[5];
 
         float _energy = float.NaN;
 
@@ -107,7 +107,9 @@ namespace VELNONIA.OzDCU
 
             while (!_signalStop.WaitOne(0))
             {
-                _comm.Read(_buf, 0, 4);
+                _comm.Write(CMD_REQ_ENERGY, 0, CMD_REQ_ENERGY.Length);
+                for (int n = 0; n < _buf.Length; )
+                    n += _comm.Read(_buf, n, _buf.Length - n);
                 int t = 0;
                 t = _buf[3]; t <<= 8; t |= _buf[4];
                 Energy = t * Setting.A + Setting.B;
@@ -119,7 +121,7 @@ namespace VELNONIA.OzDCU
         void LoadSettings()
         {
             LEMSetting settings = null;
-            string settingFilename = string.Format("{0}\\{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "LEM.settings");
+            string settingFilename = System.IO.Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "LEM.settings");
             if (System.IO.File.Exists(settingFilename))
             {
                 settings = Serializer.FromXMLFile<LEMSetting>(settingFilename);

@@ -22,5 +22,14 @@ namespace VELNONIA.OzDCU.Properties {
                 return ((string)(this["VELNONIA_OZConnectionString"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("169.254.0.1")]
+        public string LaserIPAddress {
+            get {
+                return ((string)(this["LaserIPAddress"]));
+            }
+        }
     }
 }

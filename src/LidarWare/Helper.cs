@@ -1,0 +1,10 @@
+namespace LidarWare.Tools
+{
+    public static class Helper
+    {
+        public static void ZeroMe(float[] data)
+        {
+            System.Array.Clear(data, 0, data.Length);
+        }
+    }
+}
