@@ -22,10 +22,21 @@ namespace VELNONIA.OzDCU.Tests
         [DllImport("libc")] static extern IntPtr read(int fd, byte[] buf, IntPtr count);
         [DllImport("libc")] static extern IntPtr write(int fd, byte[] buf, IntPtr count);
         [DllImport("libc")] static extern int close(int fd);
+        [DllImport("libc")] static extern int poll(ref PollFd fds, uint count, int timeoutMs);
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct PollFd
+        {
+            public int Fd;
+            public short Events;
+            public short Revents;
+        }
 
         readonly int _master, _slave;
         readonly List<byte> _received = new List<byte>();
         int _consumed;
+        readonly Thread _reader;
+        volatile bool _closing;
 
         public PtyDevice()
         {
@@ -35,7 +46,8 @@ namespace VELNONIA.OzDCU.Tests
             cfmakeraw(termios);
             tcsetattr(_slave, 0, termios);
             PortName = Marshal.PtrToStringAnsi(ttyname(_slave));
-            new Thread(ReadLoop) { IsBackground = true }.Start();
+            _reader = new Thread(ReadLoop) { IsBackground = true };
+            _reader.Start();
         }
 
         public string PortName { get; private set; }
@@ -62,8 +74,12 @@ namespace VELNONIA.OzDCU.Tests
         void ReadLoop()
         {
             byte[] buf = new byte[4096];
-            while (true)
+            // polls, so that the fds are closed only once this thread has ended: a closed fd's number is soon reused
+            while (!_closing)
             {
+                PollFd pollFd = new PollFd() { Fd = _master, Events = 1 };
+                if (poll(ref pollFd, 1, 100) <= 0)
+                    continue;
                 int n = (int)read(_master, buf, (IntPtr)buf.Length);
                 if (n <= 0)
                     return;
@@ -120,6 +136,8 @@ namespace VELNONIA.OzDCU.Tests
 
         public void Dispose()
         {
+            _closing = true;
+            _reader.Join();
             close(_slave);
             close(_master);
         }

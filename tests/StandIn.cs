@@ -5,6 +5,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Xunit;
+
+// The devices' settings files and the program's settings are shared: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VELNONIA.OzDCU.Tests
 {
@@ -19,12 +23,15 @@ namespace VELNONIA.OzDCU.Tests
 
         public const int SqlServerPort = 14330;
 
-        public StandIn(string script, string arguments)
+        static StandIn()
         {
             ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(DCU).Assembly.GetType("VELNONIA.OzDCU.Properties.Settings").GetProperty("Default").GetValue(null);
             settings["LaserIPAddress"] = "127.0.0.1";
             settings["VELNONIA_OZConnectionString"] = "Data Source=127.0.0.1," + SqlServerPort + ";Initial Catalog=VELNONIA_OZ;User ID=dcu;Password=dcu";
+        }
 
+        public StandIn(string script, string arguments)
+        {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
@@ -36,7 +43,10 @@ namespace VELNONIA.OzDCU.Tests
             _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
             _process.BeginOutputReadLine();
             if (!PtyDevice.Until(() => Lines.Any()))
+            {
+                Dispose();
                 throw new TimeoutException(script + " did not start");
+            }
         }
 
         public string[] Lines { get { lock (_lines) return _lines.ToArray(); } }
