@@ -8,7 +8,7 @@ namespace VELNONIA.OzDCU.Tests
     public class LCDTests
     {
         [Fact]
-        public void Left_screen_draws_the_host_name_right_aligned_in_its_font()
+        public void Left_screen_draws_the_host_name_and_the_IP_right_aligned_in_their_fonts()
         {
             using (PtyDevice device = new PtyDevice())
             {
@@ -28,6 +28,12 @@ namespace VELNONIA.OzDCU.Tests
 
                     Assert.Equal(new byte[] { (byte)'X', (byte)'P' }, device.Receive(2));
                     Assert.True(device.WaitFor(command, 20000));
+
+                    font.LoadFromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ascii_@DotumChe.txt"));
+                    string ip = lcd.GetLocalIP();
+                    command = new byte[] { (byte)'Z', 114, (byte)(175 + 80 - ip.Length * 8), 16, 8, (byte)ip.Length, 0 }
+                        .Concat(ip.SelectMany(c => font.GetCharPattern(c))).ToArray();
+                    Assert.True(device.WaitFor(command, 5000));
                 }
                 finally
                 {

@@ -32,6 +32,8 @@ namespace VELNONIA.OzDCU.Tests
 
         public StandIn(string script, string arguments)
         {
+            // pooled connections to an earlier SQL Server stand-in are dead
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
