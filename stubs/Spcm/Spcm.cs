@@ -107,6 +107,14 @@ namespace Spcm
             }
         }
 
+        static Card Find(IntPtr hDevice)
+        {
+            Card card;
+            lock (_cards)
+                _cards.TryGetValue(hDevice, out card);
+            return card;
+        }
+
         public static void spcm_vClose(IntPtr hDevice)
         {
             lock (_cards)
@@ -120,10 +128,9 @@ namespace Spcm
 
         public static uint spcm_dwSetParam_i64(IntPtr hDevice, int reg, long value)
         {
-            Card card;
-            lock (_cards)
-                if (!_cards.TryGetValue(hDevice, out card))
-                    return ERR_HANDLE;
+            Card card = Find(hDevice);
+            if (card == null)
+                return ERR_HANDLE;
             if ((reg == SPC_REGS1.SPC_AVERAGES && value < 1) || (reg == SPC_REGS0.SPC_SAMPLERATE && (value < 1 || value > MaxSampleRate)))
                 return ERR_VALUE;
             if (reg != SPC_REGS0.SPC_M2CMD)
@@ -145,10 +152,9 @@ namespace Spcm
 
         public static uint spcm_dwGetParam_i32(IntPtr hDevice, int reg, ref int value)
         {
-            Card card;
-            lock (_cards)
-                if (!_cards.TryGetValue(hDevice, out card))
-                    return ERR_HANDLE;
+            Card card = Find(hDevice);
+            if (card == null)
+                return ERR_HANDLE;
             if (reg == SPC_REGS0.SPC_DCLEVEL)
                 value = FullScale;
             else if (reg == SPC_REGS0.SPC_TRIG_AVERAGE_COUNT)
@@ -162,10 +168,9 @@ namespace Spcm
 
         public static uint spcm_dwDefTransfer_i64(IntPtr hDevice, int bufType, int direction, uint notifySize, IntPtr buffer, ulong boardOffset, ulong length)
         {
-            Card card;
-            lock (_cards)
-                if (!_cards.TryGetValue(hDevice, out card))
-                    return ERR_HANDLE;
+            Card card = Find(hDevice);
+            if (card == null)
+                return ERR_HANDLE;
             card.Buffer = buffer;
             card.Length = length;
             return 0;
