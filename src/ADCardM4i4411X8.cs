@@ -93,6 +93,9 @@ namespace VELNONIA.OzDCU
         {
             if (_hDevice != IntPtr.Zero)
                 Spcm.Drv.spcm_vClose(_hDevice);
+            if (_hBuf.IsAllocated)
+                _hBuf.Free();
+            _nData = null;
         }
         #endregion
 
@@ -230,6 +233,8 @@ namespace VELNONIA.OzDCU
             int maxSize = (int)_segSize * nBytesPerSample;
             if (_nData == null || _nData.Length != maxSize)
             {
+                if (_hBuf.IsAllocated)
+                    _hBuf.Free();
                 _nData = new byte[maxSize];
                 _hBuf = GCHandle.Alloc(_nData, GCHandleType.Pinned);
                 _pBuffer = _hBuf.AddrOfPinnedObject();
@@ -239,7 +244,9 @@ namespace VELNONIA.OzDCU
             Helper.ZeroMe(_c);
             Helper.ZeroMe(_d);
             dwError1 = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)maxSize);
-            dwError1 = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            dwError1 |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            if (dwError1 != 0)
+                return OzDCU.ErrorCode.CaptureSignalFailed;
 
             #endregion
 
@@ -319,7 +326,7 @@ namespace VELNONIA.OzDCU
 
             #region Sample
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, SamplingRate);
-            
+            dwErrorCode = Spcm.Drv.spcm_dwGetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, ref _realSampleRatge);
             _realResolution = LightSpeed / _realSampleRatge / 2;
             #endregion
 
@@ -358,22 +365,28 @@ namespace VELNONIA.OzDCU
         {
                 int code = 0;
             uint dwError = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMDS.M2CMD_CARD_START | (int)SPC_M2CMDS.M2CMD_CARD_ENABLETRIGGER | (int)SPC_M2CMDS.M2CMD_CARD_WAITREADY);
+            if (dwError != 0)
+                return OzDCU.ErrorCode.StartAquistionFailed;
             #region transfer the memory
             UInt32 dwError1;
 
             int memSize = (int)_memSize * 4 * 2;
             if (_nData == null || _nData.Length != memSize)
             {
+                if (_hBuf.IsAllocated)
+                    _hBuf.Free();
                 _nData = new byte[memSize];
-                GCHandle hBuf = GCHandle.Alloc(_nData, GCHandleType.Pinned);
-                _pBuffer = hBuf.AddrOfPinnedObject();
+                _hBuf = GCHandle.Alloc(_nData, GCHandleType.Pinned);
+                _pBuffer = _hBuf.AddrOfPinnedObject();
             }
             Helper.ZeroMe(_a);
             Helper.ZeroMe(_b);
             Helper.ZeroMe(_c);
             Helper.ZeroMe(_d);
             dwError1 = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)memSize);
-            dwError1 = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            dwError1 |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            if (dwError1 != 0)
+                return OzDCU.ErrorCode.CaptureSignalFailed;
 
             #endregion
 

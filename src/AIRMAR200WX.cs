@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Threading;
+using System.Globalization;
 
 using LidarWare.Tools;
 
@@ -159,6 +160,7 @@ namespace VELNONIA.OzDCU
                     IsRunning = false; ;
                 });
 
+            IsRunning = true;
             thread.Start();
         }
 
@@ -202,21 +204,21 @@ namespace VELNONIA.OzDCU
                     subs = sOne.Split(',');
                     val = float.NaN;
 
-                    if (float.TryParse(subs[1], out val))
+                    if (float.TryParse(subs[1], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         Pressure = val * 33.86388f;//inHg to mbar
                     else
                         Pressure = float.NaN;
-                    if (float.TryParse(subs[5], out val))
+                    if (float.TryParse(subs[5], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         Temperature = val;
                     else
                         Temperature = float.NaN;
-                    if (float.TryParse(subs[9], out val))
+                    if (float.TryParse(subs[9], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         Humidity = val;
                     else
                         Humidity = float.NaN;
-                    if (float.TryParse(subs[13], out val))
+                    if (float.TryParse(subs[13], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         WindDirection = val;
-                    if (float.TryParse(subs[17], out val))
+                    if (float.TryParse(subs[17], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         WindSpeed = KnotToMeterPerSecond(val);
                     #endregion
                 }
@@ -227,7 +229,7 @@ namespace VELNONIA.OzDCU
                     subs = sOne.Split(',');
 
                     val = float.NaN;
-                    if (float.TryParse(subs[9], out val))
+                    if (float.TryParse(subs[9], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                     {
                         #region GPS Fixed
                         lo = ParseLongitudeFromString(subs[5], subs[4]);
@@ -268,7 +270,7 @@ namespace VELNONIA.OzDCU
             {
                 float d = 0;
                 float m = 0;
-                if (float.TryParse(sValue.Substring(0, 2), out d) && float.TryParse(sValue.Substring(2), out m))
+                if (float.TryParse(sValue.Substring(0, 2), NumberStyles.Float, CultureInfo.InvariantCulture, out d) && float.TryParse(sValue.Substring(2), NumberStyles.Float, CultureInfo.InvariantCulture, out m))
                 {
                     v = d + m / 60;
                     if (string.Compare(ns, "S") == 0)
@@ -287,7 +289,7 @@ namespace VELNONIA.OzDCU
             {
                 float d = 0;
                 float m = 0;
-                if (float.TryParse(sValue.Substring(0, 3), out d) && float.TryParse(sValue.Substring(3), out m))
+                if (float.TryParse(sValue.Substring(0, 3), NumberStyles.Float, CultureInfo.InvariantCulture, out d) && float.TryParse(sValue.Substring(3), NumberStyles.Float, CultureInfo.InvariantCulture, out m))
                 {
                     v = d + m / 60;
                     if (string.Compare(ew, "W") == 0)

@@ -4,6 +4,7 @@ using System.Threading;
 using Common.Log;
 using LidarWare.Tools;
 using System.IO;
+using System.Globalization;
 
 namespace VELNONIA.OzDCU
 {
@@ -130,6 +131,7 @@ namespace VELNONIA.OzDCU
                     Statu = ItemStatu.UINIT;
                     IsRunning = false;
                 }));
+            IsRunning = true;
             thr.Start();
         }
 
@@ -168,21 +170,21 @@ namespace VELNONIA.OzDCU
 
                 byte tmpVal = 0;
                 string strKWV = string.Empty;
+                tmpVal = (byte)(cmdReturn[21] - 0x33);
+                strKWV += tmpVal.ToString("X2");
+
                 tmpVal = (byte)(cmdReturn[20] - 0x33);
                 strKWV += tmpVal.ToString("X2");
 
                 tmpVal = (byte)(cmdReturn[19] - 0x33);
                 strKWV += tmpVal.ToString("X2");
 
+                strKWV += '.';
+
                 tmpVal = (byte)(cmdReturn[18] - 0x33);
                 strKWV += tmpVal.ToString("X2");
 
-                strKWV += '.';
-
-                tmpVal = (byte)(cmdReturn[17] - 0x33);
-                strKWV += tmpVal.ToString("X2");
-
-                P = float.Parse(strKWV) / 100.0f;
+                P = float.Parse(strKWV, CultureInfo.InvariantCulture);
 
                 LogUtility.Debug(string.Format("DeviceNumber: {1}, _comm:{2}, ConsumptionMonitor: {0}", P, DeviceNumber, _comm.PortName));
 

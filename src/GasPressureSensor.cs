@@ -103,6 +103,7 @@ namespace VELNONIA.OzDCU
                     Statu = ItemStatu.UINIT;
                     IsRunning = false;
                 }));
+            IsRunning = true;
             thr.Start();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace VELNONIA.OzDCU
 {
@@ -94,9 +95,9 @@ namespace VELNONIA.OzDCU
             else
             {
                 string formatter = string.Format("{{0:F{0}}}", AfterDot);
-                str = string.Format(formatter, Number);
+                str = string.Format(CultureInfo.InvariantCulture, formatter, Number);
 
-                int idx = str.IndexOf(".");
+                int idx = AfterDot > 0 ? str.IndexOf(".") : str.Length;
                 if (idx > 0)
                 {
                     int len = BeforeDot + (ShowMinus ? 1 : 0); //负数符号存在时+1

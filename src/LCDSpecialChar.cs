@@ -19,7 +19,7 @@ namespace VELNONIA.OzDCU
 
         public override void OnDraw(LCDDevice device)
         {
-            device.DrawChar(Left, Top, _charWidth, _charWidth, _pattern, _hightLighted);
+            device.DrawChar(Left, Top, _charWidth, _charHeight, _pattern, _hightLighted);
         }
 
         protected override bool OnInitialize(LCDDevice device)

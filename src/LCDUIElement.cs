@@ -97,7 +97,7 @@ namespace VELNONIA.OzDCU
 
         public void CopyTo(LCDUIElement[] array, int arrayIndex)
         {
-            int idx = 0;
+            int idx = arrayIndex;
             foreach (var e in _list)
             {
                 if (idx == array.Length)

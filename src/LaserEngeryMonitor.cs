@@ -87,6 +87,7 @@ namespace VELNONIA.OzDCU
                 Statu = ItemStatu.Stopped;
                 IsRunning = false;
             }));
+            IsRunning = true;
             thread.Start();
         }
 

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.IO;
+using System.Globalization;
 using VELNONIA.OzData;
 using LidarWare.Tools;
 
@@ -136,6 +137,7 @@ namespace VELNONIA.OzDCU
         {
             _sigStop.Reset();
             Thread thread = new Thread(WorkingProcess);
+            IsRunning = true;
             thread.Start();
         }
         public override void Disable()
@@ -240,7 +242,7 @@ namespace VELNONIA.OzDCU
             string[] items = resp.Split('=');
             if (items.Length > 1)
             {
-                float.TryParse(items[1].Trim(), out value);
+                float.TryParse(items[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             }
             return value;
         }

@@ -9,6 +9,7 @@ namespace VELNONIA.OzDCU
         private DCU _lidar;
         private Timer _timer;
         private bool _isRunning = false;
+        private object _timerLock = new object();
 
         public RunningParamTracer(DCU lidar)
         {
@@ -22,21 +23,27 @@ namespace VELNONIA.OzDCU
 
         public void Run()
         {
-            Stop();
-            this._isRunning = true;
-            this._timer = new Timer(OnTimer);
-            this._timer.Change(0, Timeout.Infinite);
+            lock (_timerLock)
+            {
+                Stop();
+                this._isRunning = true;
+                this._timer = new Timer(OnTimer);
+                this._timer.Change(0, Timeout.Infinite);
+            }
         }
 
         public void Stop()
         {
-            if (this._timer != null)
+            lock (_timerLock)
             {
-                this._timer.Change(Timeout.Infinite, Timeout.Infinite);
-                this._timer.Dispose();
-                this._timer = null;
+                if (this._timer != null)
+                {
+                    this._timer.Change(Timeout.Infinite, Timeout.Infinite);
+                    this._timer.Dispose();
+                    this._timer = null;
+                }
+                this._isRunning = false;
             }
-            this._isRunning = false;
         }
 
         private void OnTimer(object param)
@@ -72,7 +79,12 @@ namespace VELNONIA.OzDCU
             {
                 Trace.WriteLine(e1);
             }
-            this._timer.Change(SaveingInternal, Timeout.Infinite);
+            // Stop 可能在保存期间被调用
+            lock (_timerLock)
+            {
+                if (_isRunning)
+                    this._timer.Change(SaveingInternal, Timeout.Infinite);
+            }
         }
 
     }

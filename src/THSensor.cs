@@ -95,6 +95,7 @@ namespace VELNONIA.OzDCU
                     Statu = ItemStatu.UINIT;
                     IsRunning = false;
                 }));
+            IsRunning = true;
             thr.Start();
         }
 

@@ -43,6 +43,7 @@ namespace VELNONIA.OzDCU.Tests
             Assert.Equal(0, card.SingleCapture(new ManualResetEvent(false)));
             card.Release();
 
+            Assert.Equal(30f, card.RealResolution);
             Assert.Equal(0f, card.A[0]);
             Assert.Equal(999f, card.A[999]);
             Assert.Equal(2 * 999f, card.B[999]);

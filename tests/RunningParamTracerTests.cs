@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace VELNONIA.OzDCU.Tests
@@ -44,6 +50,44 @@ namespace VELNONIA.OzDCU.Tests
                 Assert.Equal("12.125", values["gas_pressure"]);
                 Assert.Equal("163.5", values["dev_Consumption"]);
                 Assert.StartsWith(System.DateTime.Now.ToString("yyyy-MM-dd"), values["acquiredAt"]);
+            }
+        }
+
+        [Fact]
+        public void Enter_while_a_row_is_being_saved_stops_the_program()
+        {
+            // the program's settings point at this machine, its SQL Server at the listener below
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string config = File.ReadAllText(Path.Combine(dir, "..", "..", "..", "..", "stubs", "settings", "VELNONIA.OzDCU.exe.config"));
+            File.WriteAllText(Path.Combine(dir, "VELNONIA.OzDCU.exe.config"), config.Replace("127.0.0.1,1433;", "127.0.0.1," + StandIn.SqlServerPort + ";"));
+            TcpListener sqlServer = new TcpListener(IPAddress.Loopback, StandIn.SqlServerPort);
+            sqlServer.Start();
+            Process program = Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, "VELNONIA.OzDCU.exe"))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = dir
+            });
+            List<string> lines = new List<string>();
+            program.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            program.BeginOutputReadLine();
+            try
+            {
+                using (TcpClient connection = sqlServer.AcceptTcpClient())
+                {
+                    program.StandardInput.WriteLine();
+                    // the tracer has stopped once the items stop; then the save fails
+                    Assert.True(PtyDevice.Until(() => { lock (lines) return lines.Any(l => l.EndsWith(": IsRunning = False")); }));
+                }
+                Assert.True(program.WaitForExit(30000));
+                Assert.Equal(0, program.ExitCode);
+            }
+            finally
+            {
+                if (!program.HasExited)
+                    program.Kill();
+                sqlServer.Stop();
             }
         }
     }

@@ -98,6 +98,12 @@ namespace VELNONIA.OzDCU.Tests
                     reply[12] = 0x91; reply[13] = 0x08;
                     device.Send(reply);
                     Assert.True(PtyDevice.Until(() => dcu.PowerComsumption == 163.01f));
+
+                    // 12345.67 kWh: the fourth byte holds the ten thousands
+                    Assert.Equal(request, device.Receive(20));
+                    reply[18] = 0x9A; reply[19] = 0x78; reply[20] = 0x56; reply[21] = 0x34;
+                    device.Send(reply);
+                    Assert.True(PtyDevice.Until(() => dcu.PowerComsumption == 12345.67f));
                 }
                 finally
                 {
