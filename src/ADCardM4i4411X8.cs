@@ -16,7 +16,7 @@ namespace VELNONIA.OzDCU
         int _sampleRate;
         int _dataLength = 0;
 
-        int _realSampleRatge;
+        int _realSampleRate;
         float _realResolution;
 
         float _resolution = 15f; // 15 m
@@ -143,15 +143,15 @@ namespace VELNONIA.OzDCU
 
             #region Sample
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, SamplingRate);
-            dwErrorCode = Spcm.Drv.spcm_dwGetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, ref _realSampleRatge);
-            _realResolution = LightSpeed / _realSampleRatge / 2;
+            dwErrorCode = Spcm.Drv.spcm_dwGetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, ref _realSampleRate);
+            _realResolution = LightSpeed / _realSampleRate / 2;
 
             if (dwErrorCode != 0)
                 return OzDCU.ErrorCode.SetSampleRateFailed;
             #endregion
 
-            #region Setup Tigger
-            dwErrorCode = SetupTigger();
+            #region Setup Trigger
+            dwErrorCode = SetupTrigger();
             if (dwErrorCode != 0) return OzDCU.ErrorCode.InitADCardSetupTriggerFailed;
             #endregion
 
@@ -326,12 +326,12 @@ namespace VELNONIA.OzDCU
 
             #region Sample
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, SamplingRate);
-            dwErrorCode = Spcm.Drv.spcm_dwGetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, ref _realSampleRatge);
-            _realResolution = LightSpeed / _realSampleRatge / 2;
+            dwErrorCode = Spcm.Drv.spcm_dwGetParam_i32(_hDevice, SPC_REGS0.SPC_SAMPLERATE, ref _realSampleRate);
+            _realResolution = LightSpeed / _realSampleRate / 2;
             #endregion
 
-            #region Setup Tigger
-            SetupTigger();
+            #region Setup Trigger
+            SetupTrigger();
             #endregion
 
             #region Setup Channel 0
@@ -450,10 +450,10 @@ namespace VELNONIA.OzDCU
             return dwErrorCode;
         }
         /// <summary>
-        /// Setup tigger: 1) Use external trigger 0, 2) positive slipe
+        /// Setup trigger: 1) Use external trigger 0, 2) positive slipe
         /// </summary>
         /// <returns></returns>
-        uint SetupTigger()
+        uint SetupTrigger()
         {
             UInt32 dwErrorCode;
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_TRIG_ORMASK, 2);

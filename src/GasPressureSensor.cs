@@ -81,7 +81,7 @@ namespace VELNONIA.OzDCU
                     {
                         try
                         {
-                            Progress();
+                            Processing();
                         }
                         catch (Exception)
                         {
@@ -113,7 +113,7 @@ namespace VELNONIA.OzDCU
                 _sigStop.Set();
         }
 
-        private void Progress()
+        private void Processing()
         {
             Statu = ItemStatu.STARTING;
             LoadSettings();

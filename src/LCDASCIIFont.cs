@@ -41,13 +41,13 @@ namespace VELNONIA.OzDCU
                             int pos = line.IndexOf(";");
                             string data = line.Substring(0, pos);
 
-                            var nisv = data.Split(new char[] { ' ', ',' });
+                            var hexBytes = data.Split(new char[] { ' ', ',' });
 
-                            byte[] buf = new byte[nisv.Length];
+                            byte[] buf = new byte[hexBytes.Length];
 
-                            for (int i = 0; i < nisv.Length; i++)
+                            for (int i = 0; i < hexBytes.Length; i++)
                             {
-                                buf[i] = Convert.ToByte(nisv[i], 16); ;
+                                buf[i] = Convert.ToByte(hexBytes[i], 16); ;
                             }
 
                             if (dataBuf == null)

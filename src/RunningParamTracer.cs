@@ -14,12 +14,12 @@ namespace VELNONIA.OzDCU
         public RunningParamTracer(DCU lidar)
         {
             this._lidar = lidar;
-            this.SaveingInternal = 60000;
+            this.SavingInterval = 60000;
         }
 
         public DCU Lidar { get { return this._lidar; } }
 
-        public int SaveingInternal { get; set; }
+        public int SavingInterval { get; set; }
 
         public void Run()
         {
@@ -56,34 +56,34 @@ namespace VELNONIA.OzDCU
             {
                 using (DBOzDataDataContext context = new DBOzDataDataContext())
                 {
-                    tbl_running_param param1 = new tbl_running_param();
-                    param1.acquiredAt = DateTime.Now;
-                    param1.cooler_temperature = float.IsNaN(Lidar.Laser.WaterTemperature) ? 0 : Lidar.Laser.WaterTemperature;
-                    param1.crystal_temperature = float.IsNaN(Lidar.Laser.CrystalTemperature) ? 0 : Lidar.Laser.CrystalTemperature;
-                    param1.dev_humidity = float.IsNaN(Lidar.THSensor.Humidity) ? 0 : Lidar.THSensor.Humidity;
-                    param1.dev_temperature = float.IsNaN(Lidar.THSensor.Temperature) ? 0 : Lidar.THSensor.Temperature;
-                    param1.env_baro = float.IsNaN(Lidar.WeatherSensor.Pressure) ? 0 : Lidar.WeatherSensor.Pressure;
-                    param1.env_humidity = float.IsNaN(Lidar.WeatherSensor.Humidity) ? 0 : Lidar.WeatherSensor.Humidity;
-                    param1.env_temperature = float.IsNaN(Lidar.WeatherSensor.Temperature) ? 0 : Lidar.WeatherSensor.Temperature;
-                    param1.env_wind_direction = float.IsNaN(Lidar.WeatherSensor.WindDirection) ? 0 : Lidar.WeatherSensor.WindDirection;
-                    param1.env_wind_speed = float.IsNaN(Lidar.WeatherSensor.WindSpeed) ? 0 : Lidar.WeatherSensor.WindSpeed;
-                    param1.gas_pressure = float.IsNaN(Lidar.GasPressureSensor.Pressure) ? 0 : Lidar.GasPressureSensor.Pressure;
-                    param1.laser_energy = float.IsNaN((float)Lidar.Laser.MeasuredEnergy) ? 0 : Lidar.Laser.MeasuredEnergy;
-                    param1.dev_Consumption = float.IsNaN(Lidar.PowerComsumption) ? 0 : Lidar.PowerComsumption;
+                    tbl_running_param runningParam = new tbl_running_param();
+                    runningParam.acquiredAt = DateTime.Now;
+                    runningParam.cooler_temperature = float.IsNaN(Lidar.Laser.WaterTemperature) ? 0 : Lidar.Laser.WaterTemperature;
+                    runningParam.crystal_temperature = float.IsNaN(Lidar.Laser.CrystalTemperature) ? 0 : Lidar.Laser.CrystalTemperature;
+                    runningParam.dev_humidity = float.IsNaN(Lidar.THSensor.Humidity) ? 0 : Lidar.THSensor.Humidity;
+                    runningParam.dev_temperature = float.IsNaN(Lidar.THSensor.Temperature) ? 0 : Lidar.THSensor.Temperature;
+                    runningParam.env_baro = float.IsNaN(Lidar.WeatherSensor.Pressure) ? 0 : Lidar.WeatherSensor.Pressure;
+                    runningParam.env_humidity = float.IsNaN(Lidar.WeatherSensor.Humidity) ? 0 : Lidar.WeatherSensor.Humidity;
+                    runningParam.env_temperature = float.IsNaN(Lidar.WeatherSensor.Temperature) ? 0 : Lidar.WeatherSensor.Temperature;
+                    runningParam.env_wind_direction = float.IsNaN(Lidar.WeatherSensor.WindDirection) ? 0 : Lidar.WeatherSensor.WindDirection;
+                    runningParam.env_wind_speed = float.IsNaN(Lidar.WeatherSensor.WindSpeed) ? 0 : Lidar.WeatherSensor.WindSpeed;
+                    runningParam.gas_pressure = float.IsNaN(Lidar.GasPressureSensor.Pressure) ? 0 : Lidar.GasPressureSensor.Pressure;
+                    runningParam.laser_energy = float.IsNaN((float)Lidar.Laser.MeasuredEnergy) ? 0 : Lidar.Laser.MeasuredEnergy;
+                    runningParam.dev_Consumption = float.IsNaN(Lidar.PowerComsumption) ? 0 : Lidar.PowerComsumption;
 
-                    context.tbl_running_param.InsertOnSubmit(param1);
+                    context.tbl_running_param.InsertOnSubmit(runningParam);
                     context.SubmitChanges();
                 }
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                Trace.WriteLine(e1);
+                Trace.WriteLine(e);
             }
             // Stop 可能在保存期间被调用
             lock (_timerLock)
             {
                 if (_isRunning)
-                    this._timer.Change(SaveingInternal, Timeout.Infinite);
+                    this._timer.Change(SavingInterval, Timeout.Infinite);
             }
         }
 

@@ -73,7 +73,7 @@ namespace VELNONIA.OzDCU
                     {
                         try
                         {
-                            Progress();
+                            Processing();
                         }
                         catch (Exception)
                         {
@@ -105,7 +105,7 @@ namespace VELNONIA.OzDCU
                 _sigStop.Set();
         }
 
-        private void Progress()
+        private void Processing()
         {
             Statu = ItemStatu.STARTING;
             LoadSettings();
