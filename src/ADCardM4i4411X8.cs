@@ -80,14 +80,11 @@ namespace VELNONIA.OzDCU
             CH1Setting = settings.CH1Setting;
             CH2Setting = settings.CH2Setting;
             CH3Setting = settings.CH3Setting;
-            int code = InitCardMultiAVG();
-
-            return code;
+            return InitCardMultiAVG();
         }
         public int Capture(WaitHandle sigStop)
         {
-            int code = MultiCapture(sigStop);
-            return code;
+            return MultiCapture(sigStop);
         }
         public void Release()
         {
@@ -186,7 +183,6 @@ namespace VELNONIA.OzDCU
 
         public int MultiCapture(WaitHandle sigStop)
         {
-            int code = 0;
             uint dwError = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMDS.M2CMD_CARD_START | (int)SPC_M2CMDS.M2CMD_CARD_ENABLETRIGGER);
             if (dwError != 0)
                 return OzDCU.ErrorCode.StartAquistionFailed;
@@ -227,8 +223,6 @@ namespace VELNONIA.OzDCU
             while ((dwStatus & (int)SPC_REGS0.SPC_M2STATUS_CARD_READY) == 0);
 
             #region transfer the memory
-            UInt32 dwError1;
-
             int nBytesPerSample = 4 * 4;
             int maxSize = (int)_segSize * nBytesPerSample;
             if (_nData == null || _nData.Length != maxSize)
@@ -243,9 +237,9 @@ namespace VELNONIA.OzDCU
             Helper.ZeroMe(_b);
             Helper.ZeroMe(_c);
             Helper.ZeroMe(_d);
-            dwError1 = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)maxSize);
-            dwError1 |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
-            if (dwError1 != 0)
+            dwError = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)maxSize);
+            dwError |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            if (dwError != 0)
                 return OzDCU.ErrorCode.CaptureSignalFailed;
 
             #endregion
@@ -284,7 +278,7 @@ namespace VELNONIA.OzDCU
                     _d[i] *= -1;
             }
             #endregion
-            return code;
+            return 0;
         }
         public int InitCardSingle()
         {
@@ -363,13 +357,10 @@ namespace VELNONIA.OzDCU
 
         public int SingleCapture(WaitHandle sigStop)
         {
-                int code = 0;
             uint dwError = Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMDS.M2CMD_CARD_START | (int)SPC_M2CMDS.M2CMD_CARD_ENABLETRIGGER | (int)SPC_M2CMDS.M2CMD_CARD_WAITREADY);
             if (dwError != 0)
                 return OzDCU.ErrorCode.StartAquistionFailed;
             #region transfer the memory
-            UInt32 dwError1;
-
             int memSize = (int)_memSize * 4 * 2;
             if (_nData == null || _nData.Length != memSize)
             {
@@ -383,9 +374,9 @@ namespace VELNONIA.OzDCU
             Helper.ZeroMe(_b);
             Helper.ZeroMe(_c);
             Helper.ZeroMe(_d);
-            dwError1 = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)memSize);
-            dwError1 |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
-            if (dwError1 != 0)
+            dwError = Spcm.Drv.spcm_dwDefTransfer_i64(_hDevice, SPC_REGS0.SPC_M2CMD_DATA_STARTDMA, SPC_M2CMD_DATA.SPCM_DIR_CARDTOPC, 0, _pBuffer, 0, (UInt64)memSize);
+            dwError |= Spcm.Drv.spcm_dwSetParam_i32(_hDevice, SPC_REGS0.SPC_M2CMD, (int)SPC_M2CMD_DATA.M2CMD_DATA_STARTDMA | (int)SPC_M2CMD_DATA.M2CMD_DATA_WAITDMA);
+            if (dwError != 0)
                 return OzDCU.ErrorCode.CaptureSignalFailed;
 
             #endregion
@@ -398,7 +389,7 @@ namespace VELNONIA.OzDCU
                 _d[i] = BitConverter.ToInt16(_nData, i * 8 + 6);
 
             }
-            return code;
+            return 0;
         }
         uint InitCH0()
         {

@@ -157,7 +157,7 @@ namespace VELNONIA.OzDCU
 
                     }
                     Statu = ItemStatu.Initialized;
-                    IsRunning = false; ;
+                    IsRunning = false;
                 });
 
             IsRunning = true;

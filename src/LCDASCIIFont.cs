@@ -47,7 +47,7 @@ namespace VELNONIA.OzDCU
 
                             for (int i = 0; i < hexBytes.Length; i++)
                             {
-                                buf[i] = Convert.ToByte(hexBytes[i], 16); ;
+                                buf[i] = Convert.ToByte(hexBytes[i], 16);
                             }
 
                             if (dataBuf == null)

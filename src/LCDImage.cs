@@ -4,7 +4,7 @@ namespace VELNONIA.OzDCU
     {
         byte[] _imageData = null;
 
-        public new byte[] Data
+        public byte[] Data
         {
             get
             {

@@ -68,7 +68,7 @@ namespace VELNONIA.OzDCU
                     runningParam.env_wind_direction = float.IsNaN(Lidar.WeatherSensor.WindDirection) ? 0 : Lidar.WeatherSensor.WindDirection;
                     runningParam.env_wind_speed = float.IsNaN(Lidar.WeatherSensor.WindSpeed) ? 0 : Lidar.WeatherSensor.WindSpeed;
                     runningParam.gas_pressure = float.IsNaN(Lidar.GasPressureSensor.Pressure) ? 0 : Lidar.GasPressureSensor.Pressure;
-                    runningParam.laser_energy = float.IsNaN((float)Lidar.Laser.MeasuredEnergy) ? 0 : Lidar.Laser.MeasuredEnergy;
+                    runningParam.laser_energy = float.IsNaN(Lidar.Laser.MeasuredEnergy) ? 0 : Lidar.Laser.MeasuredEnergy;
                     runningParam.dev_Consumption = float.IsNaN(Lidar.PowerComsumption) ? 0 : Lidar.PowerComsumption;
 
                     context.tbl_running_param.InsertOnSubmit(runningParam);
