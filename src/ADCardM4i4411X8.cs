@@ -345,8 +345,8 @@ namespace VELNONIA.OzDCU
             #endregion
 
             #region Setup Memory Size
-            _postTrigger = _dataLength % 16 == 0 ? _dataLength : _dataLength - _dataLength % 16 + 16;
-            _memSize = _postTrigger + 16;
+            _postTrigger = _dataLength % SPCMConst.PostTrigger_Step == 0 ? _dataLength : _dataLength - _dataLength % SPCMConst.PostTrigger_Step + SPCMConst.PostTrigger_Step;
+            _memSize = _postTrigger + SPCMConst.PreTrigger_Min;
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i64(_hDevice, SPC_REGS0.SPC_MEMSIZE, _memSize);
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i64(_hDevice, SPC_REGS0.SPC_POSTTRIGGER, _postTrigger);
             
@@ -455,8 +455,8 @@ namespace VELNONIA.OzDCU
 
         uint SetupMemAVG()
         {
-            _postTrigger = _dataLength % 16 == 0 ? _dataLength : _dataLength - _dataLength % 16 + 16;
-            _segSize = _postTrigger + 16;
+            _postTrigger = _dataLength % SPCMConst.PostTrigger_Step == 0 ? _dataLength : _dataLength - _dataLength % SPCMConst.PostTrigger_Step + SPCMConst.PostTrigger_Step;
+            _segSize = _postTrigger + SPCMConst.PreTrigger_Min;
             _memSize = _segSize;
             uint dwErrorCode = Spcm.Drv.spcm_dwSetParam_i64(_hDevice, SPC_REGS1.SPC_SEGMENTSIZE, _segSize); // AVG =  means Segment Number == 1
             dwErrorCode = Spcm.Drv.spcm_dwSetParam_i64(_hDevice, SPC_REGS0.SPC_MEMSIZE, _memSize);

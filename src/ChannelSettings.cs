@@ -7,7 +7,7 @@ namespace VELNONIA.OzDCU
             NegtiveCurrent = true;
             InputRange = 5000;
             InputOffset = 0;
-            InputTermination = 0;
+            InputTermination = SPCMConst.Termination_1Mohm;
         }
         public int InputRange { get; set; }
         public int InputOffset { get; set; }
@@ -23,10 +23,10 @@ namespace VELNONIA.OzDCU
             CH1Setting = new ChannelSetting();
             CH2Setting = new ChannelSetting();
             CH3Setting = new ChannelSetting();
-            CH0Setting.InputTermination = 1;
-            CH1Setting.InputTermination = 1;
-            CH2Setting.InputTermination = 1;
-            CH3Setting.InputTermination = 1;
+            CH0Setting.InputTermination = SPCMConst.Termination_50ohm;
+            CH1Setting.InputTermination = SPCMConst.Termination_50ohm;
+            CH2Setting.InputTermination = SPCMConst.Termination_50ohm;
+            CH3Setting.InputTermination = SPCMConst.Termination_50ohm;
         }
         public ChannelSetting CH0Setting { get; set; }
         public ChannelSetting CH1Setting { get; set; }

@@ -163,7 +163,7 @@ namespace VELNONIA.OzDCU
                 {
                     cmdReturn[p] = (byte) _comm.ReadByte();
                     p++;
-                } while (p < 24);
+                } while (p < cmdReturn.Length);
 
 
                 // 读回的数据是163.01 表示流量活数值为163.01m3
