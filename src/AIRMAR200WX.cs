@@ -121,7 +121,6 @@ namespace VELNONIA.OzDCU
             _signalStop.Reset();
             Thread thread = new Thread((param) =>
                 {
-                    IsRunning = true;
                     while (true)
                     {
                         try

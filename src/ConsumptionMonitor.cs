@@ -94,7 +94,6 @@ namespace VELNONIA.OzDCU
             _signalStop.Reset();
             Thread thr = new Thread(new ParameterizedThreadStart((param) =>
                 {
-                    IsRunning = true;
                     while (true)
                     {
                         try

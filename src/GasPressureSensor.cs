@@ -76,7 +76,6 @@ namespace VELNONIA.OzDCU
             _sigStop.Reset();
             Thread thr = new Thread(new ParameterizedThreadStart((param) =>
                 {
-                    IsRunning = true;
                     while (true)
                     {
                         try

@@ -51,7 +51,6 @@ namespace VELNONIA.OzDCU
 
             Thread thread = new Thread(new ParameterizedThreadStart((param) =>
             {
-                IsRunning = true;
             while (true)
             {
                 try

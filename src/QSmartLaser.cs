@@ -148,7 +148,6 @@ namespace VELNONIA.OzDCU
 
         void WorkingProcess(object param)
         {
-            IsRunning = true;
             while (true)
             {
                 try

@@ -68,7 +68,6 @@ namespace VELNONIA.OzDCU
             _sigStop.Reset();
             Thread thr = new Thread(new ParameterizedThreadStart((param) =>
                 {
-                    IsRunning = true;
                     while (true)
                     {
                         try
